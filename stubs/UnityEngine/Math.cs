@@ -85,7 +85,10 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object other) => other is Vector3 v && v == this;
         public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2;
-        public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
+        public override string ToString() => $"({Round(x)}, {Round(y)}, {Round(z)})";
+
+        // Two decimals, with no minus sign on a zero.
+        internal static string Round(float f) => (Math.Round(f, 2) + 0.0).ToString("0.##");
     }
 
     public struct Quaternion
@@ -243,7 +246,7 @@ namespace UnityEngine
 
         public bool Contains(Vector2 point) => point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
 
-        public override string ToString() => $"({x:0.##}, {y:0.##}, {width:0.##}, {height:0.##})";
+        public override string ToString() => $"({Vector3.Round(x)}, {Vector3.Round(y)}, {Vector3.Round(width)}, {Vector3.Round(height)})";
     }
 
     public struct Color

@@ -1,0 +1,50 @@
+using TrueBullet;
+using UnityEngine;
+using Xunit;
+
+public class GunTests
+{
+    [Fact]
+    public void Fire1HeldFiresEveryCycleWithTheGunSoundAndBulletsTakeTheGunVelocity()
+    {
+        Gun_True gun = Play.Range().GetComponent<Gun_True>();
+        string printed = Play.Run("30: Vertical=1", "20: Vertical=1 Fire1");
+        // 0.4 s held at a 0.15 s cycle: shots at 0, 0.16 and 0.32 s.
+        Assert.Equal(3, Play.Count(printed, "sound gunshot volume 0.5 on audioPosition"));
+        Assert.InRange(gun.bullets[15].GetComponent<Bullet_True>().gunVelocity.z, 9.5f, 10.5f);
+    }
+
+    [Fact]
+    public void AnEmptyClipRefillsItselfWithAutoReloadElseTheShotIsHeldAndRRefills()
+    {
+        Gun_True gun = Play.Range().GetComponent<Gun_True>();
+        gun.bulletClipSize = 2;
+        gun.autoReload = false;
+        Assert.Equal(2, Play.Count(Play.Run("Fire1", "", "Fire1", "", "Fire1"), "sound gunshot"));
+        Assert.Equal(-1, gun.bulletsCounter);
+        Assert.Equal(1, Play.Count(Play.Run("R", "Fire1"), "sound gunshot"));
+        Assert.Equal(0, gun.bulletsCounter);
+        gun.autoReload = true;
+        Assert.Equal(2, Play.Count(Play.Run("", "Fire1", "", "Fire1"), "sound gunshot"));
+        Assert.Equal(0, gun.bulletsCounter);
+    }
+
+    [Fact]
+    public void WorldBallisticDataFiresEveryBulletOfARefilledClipFromTheGunAimedByTheOffsets()
+    {
+        GameObject main = Play.Range();
+        Gun_True gun = main.GetComponent<Gun_True>();
+        gun.bulletClipSize = 2;
+        gun.upAim = 0.01f;
+        gun.rightAim = 0.005f;
+        Host.Set(gun, "worldBallisticData", true);
+        // The third shot reuses the first bullet, still in flight.
+        Play.Run("Fire1", "", "Fire1", "", "Fire1");
+        Transform reused = gun.bullets[1];
+        Assert.Equal(main.transform.position, reused.position);
+        // The right offset goes along forward x gravity, as the gun builds it.
+        Vector3 right = Vector3.Cross(Vector3.forward, Environment_True.gravity_s);
+        Assert.True((Vector3.forward + 0.01f * Vector3.up + 0.005f * right).normalized == reused.forward);
+        Assert.Equal(Vector3.up, reused.GetComponent<Bullet_True>().aimUp_Hat);
+    }
+}
