@@ -188,9 +188,8 @@ namespace TrueBullet {
                     
                     Vector3 right = Vector3.Cross(transform.forward, Environment_True.gravity_s); //Vector3 right is perpendicular to transform.forward and to gravity
                     Vector3 up = Vector3.Cross(transform.forward, right).normalized;
-                    // No position is set in this branch, unlike the other, so the bullet starts
-                    // where it already is.
                     bullets[bulletsCounter].rotation = Quaternion.LookRotation(transform.forward + up*upAim + right*rightAim, up);
+                    bullets[bulletsCounter].position = transform.position;
                 } 
                 else
                 {
