@@ -20,7 +20,7 @@ static class Play
     public static string Run(params string[] lines)
     {
         var output = new StringWriter();
-        Host.Run(new StringReader(string.Join("\n", lines)), output);
+        Host.Run(new StringReader(string.Join("\n", lines) + "\n"), output);
         return output.ToString();
     }
 
