@@ -50,8 +50,8 @@ namespace UnityEngine
             get
             {
                 for (Transform t = collider.transform; t; t = t.parent)
-                    if (t.GetComponent<Rigidbody>())
-                        return t.GetComponent<Rigidbody>();
+                    if (t.GetComponent<Rigidbody>() is Rigidbody body)
+                        return body;
                 return null;
             }
         }
