@@ -54,7 +54,7 @@ namespace TrueBullet{
             //new tangential velocity...
             Vector3 velocityNew = direction*(Mathf.Abs(speed) - Vector3.Dot(theRigidbody.velocity, direction));
             // radial acceleration is v^2 /r toward the center
-            float dist = speed*speed/ Mathf.Abs(radius) + Mathf.Abs(radius) - pointVelocity.magnitude;
+            float dist = -speed*speed/ Mathf.Abs(radius) + Mathf.Abs(radius) - pointVelocity.magnitude;
             Vector3 position = transform.position  - transform.position.y*Vector3.up; // force on ground
             
             // keep the velocity constant

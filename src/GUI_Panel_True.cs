@@ -65,8 +65,8 @@ namespace TrueBullet{
         }
 
         public void BulletSpeed_Changed(float newValue){
-            // Applies only while the current speed is below the slider's maximum squared.
-            if(gunScript && gunScript.bulletSpeed < Mathf.Pow(sliders[3].maxValue,2f)) gunScript.bulletSpeed = newValue*newValue;
+            // Applies only while the current speed is not above the slider's maximum squared.
+            if(gunScript && gunScript.bulletSpeed <= Mathf.Pow(sliders[3].maxValue,2f)) gunScript.bulletSpeed = newValue*newValue;
         }
 
         public void BulletDiameter_Changed(float newValue){

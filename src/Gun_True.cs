@@ -182,11 +182,11 @@ namespace TrueBullet {
                 {
                     // Aim axes are built from gravity, not from the gun's roll. The gun pointing
                     // along gravity gives zero vectors.
-                    BulletScript[bulletsCounter].aimRight_Hat = Vector3.Cross(transform.forward, Environment_True.gravity_Hat_s); //creates a right vector
+                    BulletScript[bulletsCounter].aimRight_Hat = Vector3.Cross(transform.forward, Environment_True.gravity_Hat_s).normalized; //creates a right vector
                     BulletScript[bulletsCounter].aimUp_Hat = Vector3.Cross(transform.forward, BulletScript[bulletsCounter].aimRight_Hat); //creates up vector that is still perpendicular to transform.forward
                     BulletScript[bulletsCounter].aimForward_Hat = transform.forward;
                     
-                    Vector3 right = Vector3.Cross(transform.forward, Environment_True.gravity_s); //Vector3 right is perpendicular to transform.forward and to gravity
+                    Vector3 right = Vector3.Cross(transform.forward, Environment_True.gravity_s).normalized; //Vector3 right is perpendicular to transform.forward and to gravity
                     Vector3 up = Vector3.Cross(transform.forward, right).normalized;
                     bullets[bulletsCounter].rotation = Quaternion.LookRotation(transform.forward + up*upAim + right*rightAim, up);
                     bullets[bulletsCounter].position = transform.position;

@@ -86,6 +86,17 @@ public class FlightTests
     }
 
     [Fact]
+    public void AfterABounceAPassThroughAHitPlaneGoesOnFromTheBounce()
+    {
+        GameObject main = Play.Range();
+        // The step that bounces off the ground at 47 m passes Target50's plane at 51 m.
+        Play.Run("Mouse_Y=-2.4", "Fire1", "4:");
+        Vector3 bullet = main.GetComponent<Gun_True>().bullets[15].position;
+        Assert.InRange(bullet.y, 0, 0.5f);
+        Assert.InRange(bullet.z, 54, 55);
+    }
+
+    [Fact]
     public void AHitPastRicochetMaxBouncesEndsTheFlight()
     {
         GameObject main = Play.Range();
@@ -164,7 +175,7 @@ public class FlightTests
         {
             Play.Run("25:");
             Vector3 fromCentre = moving.position - new Vector3(0, 1.6f, 150);
-            Assert.True(fromCentre.magnitude < 20);
+            Assert.Equal(10, fromCentre.magnitude, 0.5);
             quarters.Add((fromCentre.x > 0, fromCentre.z > 0));
         }
         Assert.Equal(4, quarters.Count);

@@ -38,13 +38,15 @@ public class GunTests
         gun.upAim = 0.01f;
         gun.rightAim = 0.005f;
         Host.Set(gun, "worldBallisticData", true);
-        // The third shot reuses the first bullet, still in flight.
-        Play.Run("Fire1", "", "Fire1", "", "Fire1");
+        // Pitched down; the third shot reuses the first bullet, still in flight.
+        Play.Run("Mouse_Y=-30 Fire1", "", "Fire1", "", "Fire1");
         Transform reused = gun.bullets[1];
         Assert.Equal(main.transform.position, reused.position);
-        // The right offset goes along forward x gravity, as the gun builds it.
-        Vector3 right = Vector3.Cross(Vector3.forward, Environment_True.gravity_s);
-        Assert.True((Vector3.forward + 0.01f * Vector3.up + 0.005f * right).normalized == reused.forward);
-        Assert.Equal(Vector3.up, reused.GetComponent<Bullet_True>().aimUp_Hat);
+        // The offsets go along unit axes square to forward and gravity.
+        Vector3 forward = main.transform.forward, right = Vector3.Cross(forward, Environment_True.gravity_s).normalized, up = Vector3.Cross(forward, right);
+        Assert.True(forward.y < -0.3f);
+        Assert.True((forward + 0.01f * up + 0.005f * right).normalized == reused.forward);
+        Bullet_True bullet = reused.GetComponent<Bullet_True>();
+        Assert.True(right == bullet.aimRight_Hat && up == bullet.aimUp_Hat);
     }
 }
