@@ -56,7 +56,6 @@ public static class FiringRange
         gun.bulletDiameter = 0.00762f;
         gun.bulletLifeTime = 4;
         Host.Set(gun, "useSpinDrift", true);
-        Host.Set(gun, "useVelocityDependentCd", true);
         Host.Set(gun, "useFixedAirdensity", false);
         main.AddComponent<SpinDrift_True>();
         main.AddComponent<VelocityDependentCd_True>();

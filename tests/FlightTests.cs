@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using TrueBullet;
 using UnityEngine;
 using Xunit;
@@ -26,8 +27,10 @@ public class FlightTests
         GUI_True report = Play.Range().GetComponent<GUI_True>();
         GameObject runner = GameObject.CreatePrimitive(PrimitiveType.Cube);
         runner.transform.position = new Vector3(0, 1.6f, 30);
+        // Turned, so that the bullet's push on the light body goes across the line of fire too.
+        runner.transform.rotation = Quaternion.AngleAxis(45, Vector3.up);
         Rigidbody body = runner.AddComponent<Rigidbody>();
-        body.mass = 1000;
+        body.mass = 1;
         body.velocity = new Vector3(5, 0, 0);
         Play.Run("Fire1", "5:");
         Assert.Equal("Cube", report.hitTransform);
@@ -100,8 +103,7 @@ public class FlightTests
     public void AHitPastRicochetMaxBouncesEndsTheFlight()
     {
         GameObject main = Play.Range();
-        // The panel's Start sets the sliders from the gun in the first frame.
-        string printed = Play.Run("", "Ricochets=0", "Mouse_Y=-2.5", "Fire1", "10:");
+        string printed = Play.Run("Ricochets=0", "Mouse_Y=-2.5", "Fire1", "10:");
         Assert.DoesNotContain("sound ricochet", printed);
         Assert.InRange(main.GetComponent<Gun_True>().bullets[15].position.z, 25, 46);
     }
@@ -159,8 +161,9 @@ public class FlightTests
         float size = mark.localScale.x, alpha = mark.GetComponent<Renderer>().material.GetColor("_Color").a;
         Play.Run("Fire2");
         Assert.Equal(size / 4, mark.localScale.x, 5);
-        Play.Run("49:");
-        Assert.Equal(alpha - 0.5f, mark.GetComponent<Renderer>().material.GetColor("_Color").a, 2);
+        // The screen shows the mark's colour, and its alpha falls by 0.5 a second.
+        string faded = Play.Run("49:");
+        Assert.Equal(alpha - 0.5f, float.Parse(Regex.Match(faded, @"renderer Mark at .* color RGBA\(1, 0, 0, ([\d.]+)\)").Groups[1].Value), 0.01);
     }
 
     [Fact]

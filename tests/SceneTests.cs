@@ -70,8 +70,7 @@ public class SceneTests
     public void PanelSlidersSetTheirValuesThePointerHoldsFireAndButtonsFlipTheFlags()
     {
         Gun_True gun = Play.Range().GetComponent<Gun_True>();
-        // The panel's Start sets the sliders from the gun in the first frame.
-        Play.Run("", "Speed=40", "WindEast=-10 WindNorth=3 CycleTime=0.2 Speed=20 Cd=0.4 Diameter=0.1 Mass=0.1 Latitude=-30 Ricochets=3.7 RicochetVolume=0.8");
+        Play.Run("WindEast=-10 WindNorth=3 CycleTime=0.2 Speed=40 Cd=0.4 Diameter=0.1 Mass=0.1 Latitude=-30 Ricochets=3.7 RicochetVolume=0.8", "Speed=20");
         Assert.Equal((-10f, 3f, -30f), (Environment_True.windEast_s, Environment_True.windNorth_s, Environment_True.latitude_s));
         Assert.Equal((0.2f, 400f, 0.4f, 3, 0.8f), (gun.fireCycleTime, gun.bulletSpeed, gun.Cd, gun.ricochetMaxBounces, gun.ricochetSoundVolume));
         Assert.Equal(0.01f, gun.bulletDiameter, 5);
@@ -98,6 +97,7 @@ public class SceneTests
     public void SliderLabelsShowTheValueOnChangeAndUnderTheMouseThenTheirOwnText()
     {
         Play.Range();
+        // The first OnGUI sets each label back to its own text.
         string changed = Play.Run("", "Latitude=45 Speed=20");
         Assert.Contains("text LatitudeLabel: 45", changed);
         Assert.Contains("text SpeedLabel: 400", changed);

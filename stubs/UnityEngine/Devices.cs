@@ -107,7 +107,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        internal Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Color GetColor(string name) => colors.TryGetValue(name, out Color color) ? color : default;
         public void SetColor(string name, Color color) => colors[name] = color;
@@ -120,6 +120,9 @@ namespace UnityEngine
         public bool enabled = true;
         Material shared;
         bool own;
+
+        /// The material's _Color as the screen shows it, if it has one.
+        internal string ColorText => shared && shared.colors.TryGetValue("_Color", out Color color) ? " color " + color : "";
 
         /// The renderer's own copy, made the first time it is read.
         public Material material

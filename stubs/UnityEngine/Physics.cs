@@ -24,12 +24,16 @@ namespace UnityEngine
             return nearest < float.MaxValue;
         }
 
-        /// Moves and turns each rigidbody by its velocities, after each round of FixedUpdate.
+        /// Applies the forces added since the last step, then moves and turns each rigidbody by its
+        /// velocities, after each round of FixedUpdate.
         internal static void Step(float deltaTime)
         {
             foreach (GameObject gameObject in Host.objects.Where(o => o.activeInHierarchy))
                 foreach (Rigidbody body in gameObject.components.OfType<Rigidbody>())
                 {
+                    body.velocity += body.velocityChange;
+                    body.angularVelocity += body.angularVelocityChange;
+                    body.velocityChange = body.angularVelocityChange = Vector3.zero;
                     body.transform.position += body.velocity * deltaTime;
                     body.transform.rotation = Quaternion.AngleAxis(body.angularVelocity.magnitude * deltaTime * Mathf.Rad2Deg, body.angularVelocity) * body.transform.rotation;
                 }
@@ -128,6 +132,8 @@ namespace UnityEngine
         public float mass = 1;
         public Vector3 velocity;
         public Vector3 angularVelocity;
+        // Forces wait for the next physics step.
+        internal Vector3 velocityChange, angularVelocityChange;
 
         public Vector3 worldCenterOfMass => transform.position;
 
@@ -142,15 +148,15 @@ namespace UnityEngine
             }
         }
 
-        /// Changes velocity, and angularVelocity through (position - centre of mass) x force over the inertia tensor.
+        /// At the next step, changes velocity, and angularVelocity through (position - centre of mass) x force over the inertia tensor.
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode)
         {
             bool massless = mode == ForceMode.Acceleration || mode == ForceMode.VelocityChange;
             float scale = (mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1) / (massless ? 1 : mass);
-            velocity += force * scale;
+            velocityChange += force * scale;
             Quaternion turn = transform.rotation;
             Vector3 torque = Quaternion.Inverse(turn) * Vector3.Cross(position - worldCenterOfMass, force) * scale * mass, inertia = inertiaTensor;
-            angularVelocity += turn * new Vector3(torque.x / inertia.x, torque.y / inertia.y, torque.z / inertia.z);
+            angularVelocityChange += turn * new Vector3(torque.x / inertia.x, torque.y / inertia.y, torque.z / inertia.z);
         }
     }
 }
