@@ -273,13 +273,12 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public float time, value, inTangent, outTangent;
+        public float time, value;
 
         public Keyframe(float time, float value)
         {
             this.time = time;
             this.value = value;
-            inTangent = outTangent = 0;
         }
     }
 
@@ -294,7 +293,8 @@ namespace UnityEngine
 
         public int length => keys.Length;
 
-        /// Cubic Hermite between the keys on their tangents, held flat outside the first and last key.
+        /// Cubic Hermite between the keys on flat tangents, as Keyframe(time, value) makes them; held flat
+        /// outside the first and last key.
         public float Evaluate(float time)
         {
             if (time <= keys[0].time)
@@ -304,10 +304,8 @@ namespace UnityEngine
                 Keyframe k0 = keys[i], k1 = keys[i + 1];
                 if (time >= k1.time)
                     continue;
-                float dt = k1.time - k0.time;
-                float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
-                return (2 * s3 - 3 * s2 + 1) * k0.value + (s3 - 2 * s2 + s) * dt * k0.outTangent
-                    + (3 * s2 - 2 * s3) * k1.value + (s3 - s2) * dt * k1.inTangent;
+                float s = (time - k0.time) / (k1.time - k0.time);
+                return k0.value + (k1.value - k0.value) * s * s * (3 - 2 * s);
             }
             return keys[keys.Length - 1].value;
         }
