@@ -181,7 +181,8 @@ namespace TrueBullet
             lastSpinDriftVelocity = Vector3.zero;
             if (spinDriftScript && useSpinDrift)
             {
-                Iz = bulletMass * d * d * 0.5f;
+                // A solid cylinder's axial inertia, m·r²/2 with r = d/2.
+                Iz = bulletMass * d * d * 0.125f;
                 // Spin rate is muzzle speed over the twist length (pitch × d), times 2π.
                 w_Bullet = bulletSpeed / spinDriftScript.riflePitch_in_calibers / d * 2 * Mathf.PI;
                 Lz = Iz * w_Bullet;
@@ -327,7 +328,7 @@ namespace TrueBullet
                     while (!stopBullet)
                     {
                         bulletHit.transform.SendMessage("ReceiveBulletHit", new BulletInfo_True(velocity, bulletMass, bulletHit), SendMessageOptions.DontRequireReceiver);
-                        if (!(bulletHit.transform.GetComponent<Collider>()).isTrigger)
+                        if (!bulletHit.collider.isTrigger)
                         {
                             Vector3 velocityBounced;
                             if (ricochetScript)

@@ -44,9 +44,13 @@ public class FlightTests
         GUI_True report = main.GetComponent<GUI_True>();
         Play.Run("Fire1", "10:");
         float drift = report.spinDriftRight;
+        // The push is about dCd/dM * (Lz/m) * g/v, with Lz/m = pi d v0/(4 pitch) for a solid
+        // cylinder and v near v0; it starts a step late, so the drift lies between a t^2/4 and a t^2/2.
+        SpinDrift_True spin = main.GetComponent<SpinDrift_True>();
+        float a = spin.dCd_dAlphaSquared / spin.dM_dAlpha * Mathf.PI * main.GetComponent<Gun_True>().bulletDiameter * 9.81f / (4 * spin.riflePitch_in_calibers);
+        Assert.InRange(drift, a * report.timeOfFlight * report.timeOfFlight / 4, a * report.timeOfFlight * report.timeOfFlight / 2);
         Host.Set(main.GetComponent<Gun_True>(), "useSpinDrift", false);
         Play.Run("Fire1", "10:");
-        Assert.True(drift > 0);
         Assert.Equal(0, report.spinDriftRight);
     }
 
@@ -108,15 +112,21 @@ public class FlightTests
         Assert.InRange(main.GetComponent<Gun_True>().bullets[15].position.z, 25, 46);
     }
 
-    [Fact]
-    public void AHitRigidbodyIsPushedAndTheBulletBouncesOffIt()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AHitRigidbodyIsPushedAndTheBulletBouncesOffIt(bool colliderOnAChild)
     {
         GameObject main = Play.Range();
         GameObject crate = GameObject.CreatePrimitive(PrimitiveType.Cube);
         crate.transform.position = new Vector3(0, 1.6f, 30);
-        Rigidbody body = crate.AddComponent<Rigidbody>();
+        GameObject bodyObject = colliderOnAChild ? new GameObject("Body") : crate;
+        if (colliderOnAChild)
+            crate.transform.parent = bodyObject.transform;
+        Rigidbody body = bodyObject.AddComponent<Rigidbody>();
         body.mass = 10;
-        Play.Run("Fire1", "3:");
+        Assert.DoesNotContain("exception", Play.Run("Fire1", "3:"));
+        Assert.Equal(bodyObject.name, main.GetComponent<GUI_True>().hitTransform);
         Assert.True(body.velocity.z > 0);
         Assert.True(main.GetComponent<Gun_True>().bullets[15].position.z < 29);
     }

@@ -44,9 +44,10 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        internal Collider collider;
+        public Collider collider;
 
-        public Transform transform => collider.transform;
+        /// The rigidbody's, when the collider has one, else the collider's.
+        public Transform transform => rigidbody ? rigidbody.transform : collider.transform;
 
         /// On the collider's object or a parent.
         public Rigidbody rigidbody
