@@ -105,9 +105,9 @@ namespace TrueBullet {
                 reload =true;
             }
             
-            // Finite-difference gun speed. A zero deltaTime, possible when paused, divides by
-            // zero.
-            gunVelocity = (transform.position - lastGunPosition) / Time.deltaTime;
+            // Finite-difference gun speed. A zero deltaTime, possible when paused, keeps the last
+            // estimate.
+            gunVelocity = Time.deltaTime > 0 ? (transform.position - lastGunPosition) / Time.deltaTime : lastGunVelocity;
             // Exponential smoothing: each frame keeps 75% of the previous estimate.
             gunVelocity = Vector3.Lerp(lastGunVelocity, gunVelocity, 0.25f); //smooth it out a bit
             lastGunVelocity = gunVelocity;

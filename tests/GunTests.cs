@@ -12,6 +12,10 @@ public class GunTests
         // 0.4 s held at a 0.15 s cycle: shots at 0, 0.16 and 0.32 s.
         Assert.Equal(3, Play.Count(printed, "sound gunshot volume 0.5 on audioPosition"));
         Assert.InRange(gun.bullets[15].GetComponent<Bullet_True>().gunVelocity.z, 9.5f, 10.5f);
+        // Paused, a shot takes the last estimate.
+        Time.timeScale = 0;
+        Play.Run("", "Fire1");
+        Assert.InRange(gun.bullets[12].GetComponent<Bullet_True>().gunVelocity.z, 9.5f, 10.5f);
     }
 
     [Fact]
