@@ -201,6 +201,12 @@ namespace TrueBullet
             {
                 useVelocityDependentCd = false;
             }
+            if (!bulletMarkQuad)
+            {
+                // The mark was destroyed with the object it was left on, so a new one is made.
+                Awake();
+                bulletMarkQuad.localScale = bulletMarkSize * new Vector3(1 / transform.lossyScale.x, 1 / transform.lossyScale.y, 1 / transform.lossyScale.z);
+            }
             bulletMarkQuad.gameObject.GetComponent<Renderer>().material = bulletMarkMaterial;
             // The mesh and trail are enabled only after two physics steps, so the trail does not
             // draw a streak from the pool position.

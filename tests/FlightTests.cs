@@ -134,11 +134,18 @@ public class FlightTests
     [Fact]
     public void TheMarkStaysOnTheFirstSurfaceHit()
     {
-        Play.Range();
+        Play.Range().GetComponent<Gun_True>().bulletClipSize = 1;
+        GameObject crate = GameObject.CreatePrimitive(PrimitiveType.Cube);
+        crate.transform.position = new Vector3(0, 1.6f, 30);
+        Play.Run("Fire1", "10:");
+        Assert.Equal("Cube", Host.Find<Transform>("BulletMarkQuad").parent.name);
+        // The mark goes with the crate; the same bullet, fired again, makes a new one.
+        Object.Destroy(crate);
         Play.Run("Fire1", "100:");
         Transform mark = Host.Find<Transform>("BulletMarkQuad");
         Assert.Equal("Target50", mark.parent.name);
         Assert.InRange(mark.position.z, 49.89f, 49.9f);
+        Assert.Equal(0.2f, mark.lossyScale.x, 4);
     }
 
     [Fact]

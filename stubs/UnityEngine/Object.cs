@@ -44,6 +44,11 @@ namespace UnityEngine
             obj.destroyed = true;
             if (obj is Component component)
                 component.gameObject.components.Remove(component);
+            else if (obj is GameObject gameObject) //its components and children go with it
+            {
+                gameObject.components.ForEach(c => c.destroyed = true);
+                gameObject.transform.children.ForEach(child => Destroy(child.gameObject));
+            }
         }
 
         internal Object Clone() => (Object)MemberwiseClone();
