@@ -13,8 +13,7 @@ namespace TrueBullet
 
         private void Awake()
         {
-            // A missing camera is only logged as a warning, yet OnGUI uses the camera whenever a
-            // texture is set.
+            // A missing camera is only logged as a warning, and OnGUI then draws nothing.
             if(!(crosshairCamera = transform.GetComponent<Camera>()))
             {
                 Debug.LogWarning("The Crosshair script is likely meant to be used on a transform with a camera component.\n" + name + " has no camera component.\n");
@@ -27,7 +26,7 @@ namespace TrueBullet
 
         private void OnGUI()
         {
-            if(crosshair && crosshairCamera.isActiveAndEnabled)
+            if(crosshair && crosshairCamera && crosshairCamera.isActiveAndEnabled)
             {
                 // The rectangle is crosshairSize pixels square and centred. For example, on a
                 // 1920-pixel-wide screen with size 30 the left edge is at 945.
