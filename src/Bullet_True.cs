@@ -171,7 +171,7 @@ namespace TrueBullet
             // Earth's angular velocity: 2π per day, in rad/s, split into an up component (sin of
             // latitude) and a north component (cos of latitude). For a 24-hour day the magnitude
             // is about 7.27e-5 rad/s.
-            w_Earth = 2 * Mathf.PI / Environment_True.hoursOfDay_s / 3600 * (Mathf.Sin(Environment_True.latitude_s * 0.017453292f) * -g_Hat + Mathf.Cos(Environment_True.latitude_s * 0.017453292f) * Environment_True.north_Hat_s);
+            w_Earth = 2 * Mathf.PI / Environment_True.hoursOfDay_s / 3600 * (Mathf.Sin(Environment_True.latitude_s * Mathf.Deg2Rad) * -g_Hat + Mathf.Cos(Environment_True.latitude_s * Mathf.Deg2Rad) * Environment_True.north_Hat_s);
             coriolisDrift = Vector3.zero;
             coriolisDriftVelocity = Vector3.zero;
             toBullet = Vector3.zero;
@@ -276,7 +276,7 @@ namespace TrueBullet
                 {
                     Vector3 followHeading = Vector3.Cross(velocity, g_Hat).normalized;
                     Vector3 velocityFollowed = lastVelocity - Vector3.Dot(lastVelocity, followHeading) * followHeading;
-                    float dotAngle = Vector3.Angle(velocity, velocityFollowed) * 0.017453292f;
+                    float dotAngle = Vector3.Angle(velocity, velocityFollowed) * Mathf.Deg2Rad;
                     // The gyroscopic torque needed to turn the spin axis through the heading
                     // change of this step sets the yaw angle alpha. That angle then produces the
                     // lateral spin-drift force.

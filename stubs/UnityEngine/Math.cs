@@ -205,6 +205,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Epsilon = float.Epsilon;
         internal const float Rad2Deg = 57.29578f;
+        public const float Deg2Rad = 0.017453292f;
 
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
