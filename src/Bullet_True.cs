@@ -10,7 +10,7 @@ namespace TrueBullet
     /// </summary>
     public class Bullet_True : MonoBehaviour
     {
-        private GUI_True gUI_True;
+        private GUI_True guiScript;
         public bool useSpinDrift = true;
         public Transform parent;
         public Renderer bulletMesh;
@@ -65,7 +65,7 @@ namespace TrueBullet
         [HideInInspector]
         public bool repoolWarning;
         private int ricochetBounces;
-        private int ricochetCounter;
+        private int ricochetSoundIndex;
         private float kelvin;
         public SpinDrift_True spinDriftScript;
         private Vector3 spinDrift;
@@ -87,7 +87,7 @@ namespace TrueBullet
         {
             if (Camera.main)
             {
-                gUI_True = Camera.main.GetComponent<GUI_True>();
+                guiScript = Camera.main.GetComponent<GUI_True>();
             }
             else
             {
@@ -271,7 +271,7 @@ namespace TrueBullet
                     CdThere = Cd_Script.CdCurve.Evaluate(mach);
                     CdArm = Arm * CdThere * Cd_Script.CdMultiplier;
                 }
-                Vector3 f_Machine;
+                Vector3 f_SpinDrift;
                 if (useSpinDrift && ricochetBounces < 1)
                 {
                     Vector3 followHeading = Vector3.Cross(velocity, g_Hat).normalized;
@@ -284,17 +284,17 @@ namespace TrueBullet
                     float q = Environment_True.airDensity_s * velocity.sqrMagnitude * 0.5f;
                     float alpha = Mdotz / (spinDriftScript.dM_dAlpha * q);
                     // Epsilon keeps the tangent from being zero when alpha is zero.
-                    f_Machine = spinDriftScript.dCd_dAlphaSquared * alpha * alpha * q / (Mathf.Tan(alpha) + Mathf.Epsilon) * Vector3.Cross(velocityFollowed, velocity).normalized / bulletMass;
+                    f_SpinDrift = spinDriftScript.dCd_dAlphaSquared * alpha * alpha * q / (Mathf.Tan(alpha) + Mathf.Epsilon) * Vector3.Cross(velocityFollowed, velocity).normalized / bulletMass;
                 }
                 else
                 {
-                    f_Machine = Vector3.zero;
+                    f_SpinDrift = Vector3.zero;
                 }
                 // lastVelocity must be saved before the update, because the trapezoid rule below
                 // averages the old and new velocities.
                 lastVelocity = velocity;
                 Vector3 velocityRel = velocity - Environment_True.windVelocity_s;
-                Vector3 velocityDotv = (-CdArm * velocityRel.magnitude * velocityRel + g + f_Machine + 2 * Vector3.Cross(w_Earth, velocity)) * deltaTime;
+                Vector3 velocityDotv = (-CdArm * velocityRel.magnitude * velocityRel + g + f_SpinDrift + 2 * Vector3.Cross(w_Earth, velocity)) * deltaTime;
                 velocity += velocityDotv;
                 Vector3 bulletDisplacement = (lastVelocity + velocity) * 0.5f * deltaTime;
                 if (ricochetBounces < 1)
@@ -303,12 +303,12 @@ namespace TrueBullet
                     // omits one effect. Wind is omitted here, Coriolis and wind in the next block,
                     // and the spin force in the block after that.
                     Vector3 velocityDotvRel = lastVelocity - windDriftVelocity;
-                    Vector3 velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + f_Machine + 2 * Vector3.Cross(w_Earth, lastVelocity)) * deltaTime;
+                    Vector3 velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + f_SpinDrift + 2 * Vector3.Cross(w_Earth, lastVelocity)) * deltaTime;
                     lastWindDriftVelocity = windDriftVelocity;
                     windDriftVelocity += velocityDotv - velocityDotvRelDot;
                     windDrift += (lastWindDriftVelocity + windDriftVelocity) * 0.5f * deltaTime;
                     velocityDotvRel = velocityRel - coriolisDriftVelocity;
-                    velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + f_Machine) * deltaTime;
+                    velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + f_SpinDrift) * deltaTime;
                     lastCoriolisDriftVelocity = coriolisDriftVelocity;
                     coriolisDriftVelocity += velocityDotv - velocityDotvRelDot;
                     coriolisDrift += (lastCoriolisDriftVelocity + coriolisDriftVelocity) * 0.5f * deltaTime;
@@ -364,52 +364,52 @@ namespace TrueBullet
                                 bulletMarkQuad.parent = bulletHit.transform;
                                 bulletMarkQuad.gameObject.SetActive(true);
                             }
-                            if (gUI_True && ricochetBounces == 0)
+                            if (guiScript && ricochetBounces == 0)
                             {
                                 Vector3 bulletFlight = bulletHit.point - birthPosition;
                                 // This is the fraction of the step travelled before the hit. It is
                                 // used to interpolate the time of flight, the speed and the drifts
                                 // back to the moment of impact.
                                 float solutionParameter = (bulletHit.point - transform.position).magnitude / bulletDisplacement.magnitude;
-                                Vector3 multitudeVector = Vector3.Cross(aimForward_Hat, bulletFlight);
-                                Vector3 trueVector = Vector3.Cross(multitudeVector, aimForward_Hat).normalized * multitudeVector.magnitude;
-                                gUI_True.hitTransform = bulletHit.transform.name;
-                                gUI_True.distance = bulletFlight.magnitude;
-                                gUI_True.totalBulletDrop = Vector3.Dot(trueVector, aimUp_Hat);
-                                gUI_True.totalBulletDriftRight = Vector3.Dot(trueVector, aimRight_Hat);
-                                gUI_True.Velocity = (lastVelocity + velocityDotv * solutionParameter).magnitude;
-                                gUI_True.timeOfFlight = time - deltaTime * (1 - solutionParameter);
+                                Vector3 aimCrossFlight = Vector3.Cross(aimForward_Hat, bulletFlight);
+                                Vector3 offsetFromAim = Vector3.Cross(aimCrossFlight, aimForward_Hat).normalized * aimCrossFlight.magnitude;
+                                guiScript.hitTransform = bulletHit.transform.name;
+                                guiScript.distance = bulletFlight.magnitude;
+                                guiScript.totalBulletDrop = Vector3.Dot(offsetFromAim, aimUp_Hat);
+                                guiScript.totalBulletDriftRight = Vector3.Dot(offsetFromAim, aimRight_Hat);
+                                guiScript.Velocity = (lastVelocity + velocityDotv * solutionParameter).magnitude;
+                                guiScript.timeOfFlight = time - deltaTime * (1 - solutionParameter);
                                 windDrift -= (lastWindDriftVelocity + windDriftVelocity) * 0.5f * deltaTime * (1 - solutionParameter);
-                                gUI_True.windRight = Vector3.Dot(windDrift, aimRight_Hat);
-                                gUI_True.windDrop = Vector3.Dot(windDrift, aimUp_Hat);
+                                guiScript.windRight = Vector3.Dot(windDrift, aimRight_Hat);
+                                guiScript.windDrop = Vector3.Dot(windDrift, aimUp_Hat);
                                 spinDrift -= (lastSpinDriftVelocity + spinDriftVelocity) * 0.5f * deltaTime * (1 - solutionParameter);
-                                gUI_True.spinDriftDrop = Vector3.Dot(spinDrift, aimUp_Hat);
-                                gUI_True.spinDriftRight = Vector3.Dot(spinDrift, aimRight_Hat);
+                                guiScript.spinDriftDrop = Vector3.Dot(spinDrift, aimUp_Hat);
+                                guiScript.spinDriftRight = Vector3.Dot(spinDrift, aimRight_Hat);
                                 coriolisDrift -= (lastCoriolisDriftVelocity + coriolisDriftVelocity) * 0.5f * deltaTime * (1 - solutionParameter);
-                                gUI_True.coriolisDrop = Vector3.Dot(coriolisDrift, aimUp_Hat);
-                                gUI_True.coriolisRight = Vector3.Dot(coriolisDrift, aimRight_Hat);
+                                guiScript.coriolisDrop = Vector3.Dot(coriolisDrift, aimUp_Hat);
+                                guiScript.coriolisRight = Vector3.Dot(coriolisDrift, aimRight_Hat);
                                 if (hitRigidbody)
                                 {
                                     Vector3 velocityPlane = hitRigidbody.velocity - Vector3.Dot(hitRigidbody.velocity, aimForward_Hat) * aimForward_Hat;
-                                    gUI_True.totalLead = gUI_True.timeOfFlight * velocityPlane.magnitude;
+                                    guiScript.totalLead = guiScript.timeOfFlight * velocityPlane.magnitude;
                                 }
                                 else
                                 {
-                                    gUI_True.totalLead = 0;
+                                    guiScript.totalLead = 0;
                                 }
                             }
                             // The post-increment compares the count before this hit. Once a
                             // ricochet has happened, drift tracking and spin drift stop.
                             if ((ricochetBounces++) < ricochetMaxBounces && ricochetFactor > 0)
                             {
-                                ricochetCounter = Random.Range(0, ricochetSounds.Length);
+                                ricochetSoundIndex = Random.Range(0, ricochetSounds.Length);
                                 if (ricochetSoundVolume > 0 && ricochetBounces <= 2 && ricochetSounds.Length > 0)
                                 {
                                     if (ricochetAudio)
                                     {
                                         if (!audioSource.clip)
                                         {
-                                            audioSource.PlayOneShot(ricochetSounds[ricochetCounter], ricochetSoundVolume);
+                                            audioSource.PlayOneShot(ricochetSounds[ricochetSoundIndex], ricochetSoundVolume);
                                         }
                                         else
                                         {
@@ -423,7 +423,7 @@ namespace TrueBullet
                                         // factor beyond 600 m, and with the speed lost and a
                                         // grazing angle.
                                         float scaledVolume = ricochetSoundVolume * (3 - (bulletHit.point - birthPosition).magnitude / 200) * velocityAfterRicochet / velocity.magnitude * velocityAfterRicochet / bulletSpeed * Vector3.Dot(-velocityHeading, bulletHit.normal);
-                                        audioSource.PlayOneShot(ricochetSounds[ricochetCounter], scaledVolume);
+                                        audioSource.PlayOneShot(ricochetSounds[ricochetSoundIndex], scaledVolume);
                                     }
                                 }
                                 bulletDisplacement -= bulletHit.point - transform.position;
