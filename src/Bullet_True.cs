@@ -123,9 +123,8 @@ namespace TrueBullet
                 audioSource.spatialBlend = 0;
                 audioSource.playOnAwake = false;
             }
-            bulletMarkQuad.localScale = Vector3.one * bulletMarkSize;
             // Dividing by the lossy scale cancels the bullet's scale, so the mark is
-            // bulletMarkSize in world units. This assignment overwrites the one on the line above.
+            // bulletMarkSize in world units.
             bulletMarkQuad.localScale = bulletMarkSize * new Vector3(1 / transform.lossyScale.x, 1 / transform.lossyScale.y, 1 / transform.lossyScale.z);
             // Bullets start pooled and inactive. OnEnable reinitialises all flight state each time
             // a bullet is fired.
@@ -321,7 +320,6 @@ namespace TrueBullet
                         spinDrift += (lastSpinDriftVelocity + spinDriftVelocity) * 0.5f * deltaTime;
                     }
                 }
-                bulletDisplacement = (lastVelocity + velocity) * 0.5f * deltaTime;
                 Vector3 velocityHeading = velocity.normalized;
                 toBullet += bulletDisplacement;
                 // The bullet faces along this step's path, with "up" opposite to gravity.
