@@ -75,7 +75,7 @@ namespace TrueBullet {
         
         void Awake() 
         {
-            WeHaveAllTheStuff();
+            BuildAudioSourceAndBullets();
             lastGunPosition = transform.position; //for gun velocity calculations
         }
 
@@ -119,7 +119,7 @@ namespace TrueBullet {
 			{
 				bulletsCounter = bulletClipSize - 1;
 			}
-			else //manual reload or out of ammo
+			else //out of ammo
 			{
 				// -1 means the clip is empty. Without autoReload the shot is cancelled, which
 				// keeps the bullets index in range.
@@ -217,7 +217,7 @@ namespace TrueBullet {
         /// <summary>
         /// Builds the audio source and the bullet pool. Always returns true.
         /// </summary>
-        bool WeHaveAllTheStuff()
+        bool BuildAudioSourceAndBullets()
         {
             // Uses any child AudioSource first; otherwise makes a non-spatial one offset to the
             // lower right.
@@ -230,7 +230,7 @@ namespace TrueBullet {
                 audioSource.volume = 1.0f;
                 audioSource.spatialBlend = 0.0f;
                 audioSource.playOnAwake = false;
-            };
+            }
 
             if(GetComponent<Camera>()) //warn if the camera on this gun is not tagged as main camera
             {
@@ -252,11 +252,11 @@ namespace TrueBullet {
             {
                 if(bulletMeshPrefab)
                 {
-                    bullets[x] = (Transform)Instantiate(bulletMeshPrefab);
+                    bullets[x] = Instantiate(bulletMeshPrefab);
                     bullets[x].parent = transform;
                     bullets[x].localPosition = Vector3.zero;
                     bullets[x].rotation = transform.rotation;
-                    ((Renderer)bullets[x].GetComponent<MeshRenderer>()).enabled = false;
+                    bullets[x].GetComponent<MeshRenderer>().enabled = false;
                 } else //no renderer here, hence can't call disable.
                 {
                     bullets[x] = new GameObject("bullet" + x.ToString()).transform;
