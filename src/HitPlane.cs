@@ -15,9 +15,9 @@ namespace TrueBullet{
             // children get a plane.
             int count = transform.childCount;
             for(int i = 0; i < count; ++i){
-                Transform tm = Instantiate(hitPlanrPrefab, Vector3.zero, Quaternion.identity);
-                tm.parent = transform;              
-                tm.GetComponent<HitPlane_True>().followTransform = transform.GetChild(i);
+                Transform hitPlane = Instantiate(hitPlanrPrefab, Vector3.zero, Quaternion.identity);
+                hitPlane.parent = transform;              
+                hitPlane.GetComponent<HitPlane_True>().followTransform = transform.GetChild(i);
             }
         }
     }
@@ -40,11 +40,11 @@ namespace TrueBullet{
 
         private Color bulletMarkColor; 
 
-        private Vector3 size2;
+        private Vector3 markScale;
 
         private float firingDistance;
 
-        private float stdFieldOfView;
+        private float inverseStartFieldOfView;
 
         void Awake(){  
             // Divides out the world scale, so the plane aims at sizeOfPlane across and a tenth of
@@ -58,7 +58,6 @@ namespace TrueBullet{
             scale.z = 1f/transform.localScale.z;
             Transform parent = transform;
             if(transform.parent){
-                parent = transform;
                 while (parent = parent.parent){
                     scale.x *= 1f/parent.localScale.x;
                     scale.y *= 1f/parent.localScale.y;
@@ -75,10 +74,10 @@ namespace TrueBullet{
             // leaves the others alone.
             bulletMarkMaterial = bulletMark.gameObject.GetComponent<Renderer>().material;
             bulletMarkColor = bulletMarkMaterial.GetColor("_Color");
-            size2 = bulletMark.localScale;
+            markScale = bulletMark.localScale;
             // Stores the reciprocal so marks scale with the current field of view over the
             // starting one. Without a main camera the plane disables itself.
-            if(Camera.main) stdFieldOfView = 1f/Camera.main.fieldOfView;
+            if(Camera.main) inverseStartFieldOfView = 1f/Camera.main.fieldOfView;
             else this.gameObject.SetActive(false);
 
 
@@ -96,13 +95,13 @@ namespace TrueBullet{
             Color fade = Color.black;
             
             Camera camera = Camera.main;
-            Vector3 directionToCamera = followTransform.position - Camera.main.transform.position ;  
+            Vector3 directionFromCamera = followTransform.position - camera.transform.position ;  
             // Places the plane distanceBehind past the target, on the line from the camera.
-            transform.position = followTransform.position + directionToCamera.normalized*distanceBehind;                    
-            transform.rotation = Quaternion.LookRotation(directionToCamera, followTransform.root.up); 
+            transform.position = followTransform.position + directionFromCamera.normalized*distanceBehind;                    
+            transform.rotation = Quaternion.LookRotation(directionFromCamera, followTransform.root.up); 
             // firingDistance is zero until the first hit, so the mark has zero size until then.
             // Zooming from 60 to 30 halves it.
-            bulletMark.localScale = size2*firingDistance*camera.fieldOfView*stdFieldOfView; 
+            bulletMark.localScale = markScale*firingDistance*camera.fieldOfView*inverseStartFieldOfView; 
             // Alpha drops by fadeSpeed per second. From alpha 1, a speed of 0.5 fades the mark out
             // in 2 seconds.
             fade.a = fadeSpeed*Time.deltaTime;
