@@ -44,23 +44,23 @@ namespace TrueBullet{
        void FixedUpdate()
         {
             // velocity is tangential to a line from the center to the point
-            Vector3 pointVelocity = transform.position - center;
+            Vector3 fromCenter = transform.position - center;
             // Flattening keeps the orbit in the horizontal plane.
-            pointVelocity.y = 0f;
+            fromCenter.y = 0f;
             // Crossing with up gives the tangent, and the sign of speed picks the direction of
             // travel.
-            Vector3 direction = Vector3.Cross(pointVelocity, Vector3.up).normalized*Mathf.Sign(speed); 
+            Vector3 direction = Vector3.Cross(fromCenter, Vector3.up).normalized*Mathf.Sign(speed); 
             
-            //new tangential velocity...
-            Vector3 velocityNew = direction*(Mathf.Abs(speed) - Vector3.Dot(theRigidbody.velocity, direction));
+            //change to the tangential velocity...
+            Vector3 velocityChange = direction*(Mathf.Abs(speed) - Vector3.Dot(theRigidbody.velocity, direction));
             // radial acceleration is v^2 /r toward the center
-            float dist = -speed*speed/ Mathf.Abs(radius) + Mathf.Abs(radius) - pointVelocity.magnitude;
+            float radialAcceleration = -speed*speed/ Mathf.Abs(radius) + Mathf.Abs(radius) - fromCenter.magnitude;
             Vector3 position = transform.position  - transform.position.y*Vector3.up; // force on ground
             
             // keep the velocity constant
-            theRigidbody.AddForceAtPosition(velocityNew, position, ForceMode.VelocityChange);   
+            theRigidbody.AddForceAtPosition(velocityChange, position, ForceMode.VelocityChange);   
             // add force toward the center, to make it curve
-            theRigidbody.AddForceAtPosition( dist * pointVelocity.normalized, position, ForceMode.Acceleration);      
+            theRigidbody.AddForceAtPosition( radialAcceleration * fromCenter.normalized, position, ForceMode.Acceleration);      
         }
 
             
