@@ -21,9 +21,9 @@ public class GoodRicochets_True : MonoBehaviour
         // straight along the normal.
         Vector3 flattenedRicochet = Vector3.Cross( Vector3.Cross(bulletHit.normal, vA1), bulletHit.normal).normalized; //[]  
         float m;
-        Vector3 inertiaABM, r, Ja, I1, I3, R;
+        Vector3 angularVelocityB, r, Ja, I1, I3, R;
         Quaternion Ra;
-        Vector3 M1, JaCrossR_X_VA1;
+        Vector3 M1, rightHandSide;
         float Det;
 
         // Static geometry: speed is scaled by e alone, e.g. 100 m/s with e=0.5 leaves at 50 m/s.
@@ -35,7 +35,7 @@ public class GoodRicochets_True : MonoBehaviour
         // sign flip.
         float massSum_over_massProduct = (mA + m)/mA/m;  //part of the equation
         
-        inertiaABM = bulletHit.rigidbody.angularVelocity; //angular velocity of hit body [rad/s]
+        angularVelocityB = bulletHit.rigidbody.angularVelocity; //angular velocity of hit body [rad/s]
         r = bulletHit.point - bulletHit.rigidbody.worldCenterOfMass; //vector from center of mass of hit body to bullet hit point, [m]
         float rxy = r.x*r.y, rxz = r.x*r.z, ryz = r.y*r.z; //[m x m]
         Ja = bulletHit.rigidbody.inertiaTensor; //Ja vector of principal diagonal of diagonal inertia tensor [kg x m x m]
@@ -54,20 +54,20 @@ public class GoodRicochets_True : MonoBehaviour
         I3 = massSum_over_massProduct*I1 + r.sqrMagnitude*Vector3.one - Vector3.Scale(r, r); //[]
         
         Ra = Quaternion.FromToRotation(vA1, Vector3.Lerp(naivelyCalculatedVector, Vector3.Dot(naivelyCalculatedVector, flattenedRicochet)*flattenedRicochet, flattenRicochet)); //axis angle rotation of full ricochet wrt original bullet direction
-        M1 = Vector3.Cross(mA*r, vA1) + Vector3.Scale(I1, inertiaABM); //torque, []
+        M1 = Vector3.Cross(mA*r, vA1) + Vector3.Scale(I1, angularVelocityB); //torque, []
 
         //The right hand side of Cramers rule equation
-        JaCrossR_X_VA1 = massSum_over_massProduct*M1 - Vector3.Cross(r, e*(Ra*(vA1 - Vector3.Cross(inertiaABM, r)))) + mA/m*Vector3.Cross(vA1, r);
+        rightHandSide = massSum_over_massProduct*M1 - Vector3.Cross(r, e*(Ra*(vA1 - Vector3.Cross(angularVelocityB, r)))) + mA/m*Vector3.Cross(vA1, r);
         R = Vector3.one;
         
         //Solve with Cramers rule
         Det = 2.0f*rxy*rxz*ryz + ryz*ryz*I3.x + rxz*rxz*I3.y + rxy*rxy*I3.z - I3.x*I3.y*I3.z;
-        R.x = ((ryz*ryz - I3.y*I3.z)*JaCrossR_X_VA1.x - (ryz*rxz+I3.z*rxy)*JaCrossR_X_VA1.y - (rxy*ryz+I3.y*rxz)*JaCrossR_X_VA1.z)/Det;
-        R.y = ((rxz*rxz - I3.x*I3.z)*JaCrossR_X_VA1.y - (ryz*rxz+I3.z*rxy)*JaCrossR_X_VA1.x - (rxy*rxz+I3.x*ryz)*JaCrossR_X_VA1.z)/Det;
-        R.z = ((rxy*rxy - I3.x*I3.y)*JaCrossR_X_VA1.z - (ryz*rxy+I3.y*rxz)*JaCrossR_X_VA1.x - (rxy*rxz+I3.x*ryz)*JaCrossR_X_VA1.y)/Det;
+        R.x = ((ryz*ryz - I3.y*I3.z)*rightHandSide.x - (ryz*rxz+I3.z*rxy)*rightHandSide.y - (rxy*ryz+I3.y*rxz)*rightHandSide.z)/Det;
+        R.y = ((rxz*rxz - I3.x*I3.z)*rightHandSide.y - (ryz*rxz+I3.z*rxy)*rightHandSide.x - (rxy*rxz+I3.x*ryz)*rightHandSide.z)/Det;
+        R.z = ((rxy*rxy - I3.x*I3.y)*rightHandSide.z - (ryz*rxy+I3.y*rxz)*rightHandSide.x - (rxy*rxz+I3.x*ryz)*rightHandSide.y)/Det;
 
         //Backwards bullet velocity solution, translation + rotation [m/s]
-        return (e*(Ra*(vA1 - Vector3.Cross(inertiaABM, r))) + Vector3.Cross(R, r) + mA/m * vA1 ) / (1.0f + mA/m) + bulletHit.rigidbody.velocity;
+        return (e*(Ra*(vA1 - Vector3.Cross(angularVelocityB, r))) + Vector3.Cross(R, r) + mA/m * vA1 ) / (1.0f + mA/m) + bulletHit.rigidbody.velocity;
     }
 }
 }
