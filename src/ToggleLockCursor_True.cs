@@ -8,13 +8,13 @@ namespace TrueBullet {
 public class ToggleLockCursor_True : MonoBehaviour
 {
     bool slomo;
-    bool lockCursorn;
+    bool cursorLocked;
     public float slomoOnKeyN = 0.3f;
 
     void Awake()
     {
-        // lockCursorn is private and not serialized, so it starts false here.
-        if(lockCursorn) //was locked in initial settings
+        // cursorLocked is private and not serialized, so it starts false here.
+        if(cursorLocked) //was locked in initial settings
         {
             Cursor.lockState = CursorLockMode.Locked;
             Cursor.visible = false;
@@ -38,18 +38,18 @@ public class ToggleLockCursor_True : MonoBehaviour
         }
         if(Input.GetKeyDown(KeyCode.L)) //toggle cursor lock
         { 
-            if(!lockCursorn)
+            if(!cursorLocked)
             {
                 Debug.Log("Cursor locked");
     			Cursor.lockState = CursorLockMode.Locked;
 				Cursor.visible = false;
-                lockCursorn = true;
+                cursorLocked = true;
             } else
             {
                 Debug.Log("Cursor unlocked");
 				Cursor.lockState = CursorLockMode.None;
 				Cursor.visible = true;
-                lockCursorn = false;
+                cursorLocked = false;
             }
         }                                                                                                                                           
     }
