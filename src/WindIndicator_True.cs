@@ -17,14 +17,14 @@ namespace TrueBullet
 
         Transform windArrow;
         Transform northArrow;
-        Vector3 lossyScale;
+        Vector3 inverseLossyScale;
 
         void Awake ()
         {
             // Reciprocal of this object's world scale, taken once in Awake. Multiplying a child's
             // local scale by it cancels the parent's scale, so arrow size doesn't depend on how
             // this object is scaled. Later rescaling of this object is not tracked.
-            lossyScale = new Vector3 (1 / transform.lossyScale.x, 1 / transform.lossyScale.y, 1 / transform.lossyScale.z);
+            inverseLossyScale = new Vector3 (1 / transform.lossyScale.x, 1 / transform.lossyScale.y, 1 / transform.lossyScale.z);
             if (!windArrowPrefab && showWind) {
                 Debug.LogWarning ("No windArrowPrefab assigned on " + name + "\n");
             } else if (showWind) {
@@ -41,7 +41,7 @@ namespace TrueBullet
                 northArrow = Instantiate (northArrowPrefab);
                 northArrow.parent = transform;
                 northArrow.localPosition = new Vector3 (northArrowPosition.x / transform.lossyScale.x, northArrowPosition.y / transform.lossyScale.y, northArrowPosition.z / transform.lossyScale.z);
-                northArrow.localScale = lossyScale * northArrowScale;
+                northArrow.localScale = inverseLossyScale * northArrowScale;
             }
         }
 
@@ -50,7 +50,7 @@ namespace TrueBullet
             if (windArrow) {
                 // Length grows with the square root of wind speed, so four times the wind gives
                 // twice the arrow.
-                windArrow.localScale = lossyScale * windArrowScale * Mathf.Sqrt (Environment_True.windVelocity_s.magnitude);
+                windArrow.localScale = inverseLossyScale * windArrowScale * Mathf.Sqrt (Environment_True.windVelocity_s.magnitude);
                 // LookRotation needs a non-zero forward vector; in calm air the arrow keeps its
                 // last heading.
                 if (Environment_True.windVelocity_s != Vector3.zero) {
