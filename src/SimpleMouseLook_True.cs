@@ -14,7 +14,7 @@ public class SimpleMouseLook_True : MonoBehaviour
 	private Vector2 rotationLimitsY = new Vector2(-80.0f, 80.0f); //head motion angle limiter
 	[SerializeField]
 	private Vector2 moveVelocity = new Vector2(10.0f, 10.0f); //forward and sideways movement velocity
-	private Vector2 mouseSensitivity2;
+	private Vector2 currentMouseSensitivity;
 	[SerializeField]
 	private float zoom = 0.25f; //camera zoom
 	[SerializeField]
@@ -27,7 +27,7 @@ public class SimpleMouseLook_True : MonoBehaviour
 	void Awake () 
 	{
 		headCamera = transform.GetComponent<Camera>();
-		mouseSensitivity2 = mouseSensitivity;
+		currentMouseSensitivity = mouseSensitivity;
 	}
 
 	void Update() 
@@ -35,8 +35,8 @@ public class SimpleMouseLook_True : MonoBehaviour
 		// Zero sensitivity switches off mouse look entirely.
 		if(mouseSensitivity != Vector2.zero) //in the game mouse is sometimes unwanted
 		{
-			float mouseMoveHorizontal = Input.GetAxisRaw("Mouse X")*mouseSensitivity2.x; //horizontal mouse move
-			float mouseMoveVertical = Input.GetAxisRaw("Mouse Y")*mouseSensitivity2.y; //vertical mouse move		
+			float mouseMoveHorizontal = Input.GetAxisRaw("Mouse X")*currentMouseSensitivity.x; //horizontal mouse move
+			float mouseMoveVertical = Input.GetAxisRaw("Mouse Y")*currentMouseSensitivity.y; //vertical mouse move		
 			transform.Rotate(-mouseMoveVertical*Vector3.right); //pitch about local x axis
 			// Zero limits allow free rotation. Yaw flips sign when upside down so horizontal
 			// motion still feels natural.
@@ -78,12 +78,12 @@ public class SimpleMouseLook_True : MonoBehaviour
 			// A zoom of 0.25 gives a 15° field of view; the release always sets 60°, not the
 			// camera's first value.
 			headCamera.fieldOfView = 60.0f*zoom;
-			mouseSensitivity2 = mouseSensitivity*mouseZoomSensRatio;
+			currentMouseSensitivity = mouseSensitivity*mouseZoomSensRatio;
 		}
 		if(Input.GetButtonUp("Fire2")) 
 		{ 
 			headCamera.fieldOfView = 60.0f;
-			mouseSensitivity2 = mouseSensitivity;
+			currentMouseSensitivity = mouseSensitivity;
 		}
 	}
 }
