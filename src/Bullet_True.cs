@@ -293,30 +293,30 @@ namespace TrueBullet
                 // averages the old and new velocities.
                 lastVelocity = velocity;
                 Vector3 velocityRel = velocity - Environment_True.windVelocity_s;
-                Vector3 velocityDotv = (-CdArm * velocityRel.magnitude * velocityRel + g + f_SpinDrift + 2 * Vector3.Cross(w_Earth, velocity)) * deltaTime;
-                velocity += velocityDotv;
+                Vector3 velocityChange = (-CdArm * velocityRel.magnitude * velocityRel + g + f_SpinDrift + 2 * Vector3.Cross(w_Earth, velocity)) * deltaTime;
+                velocity += velocityChange;
                 Vector3 bulletDisplacement = (lastVelocity + velocity) * 0.5f * deltaTime;
                 if (ricochetBounces < 1)
                 {
                     // Each drift is the difference between the real step and a shadow step that
                     // omits one effect. Wind is omitted here, Coriolis and wind in the next block,
                     // and the spin force in the block after that.
-                    Vector3 velocityDotvRel = lastVelocity - windDriftVelocity;
-                    Vector3 velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + f_SpinDrift + 2 * Vector3.Cross(w_Earth, lastVelocity)) * deltaTime;
+                    Vector3 shadowVelocityRel = lastVelocity - windDriftVelocity;
+                    Vector3 shadowVelocityChange = (-CdArm * shadowVelocityRel.magnitude * shadowVelocityRel + g + f_SpinDrift + 2 * Vector3.Cross(w_Earth, lastVelocity)) * deltaTime;
                     lastWindDriftVelocity = windDriftVelocity;
-                    windDriftVelocity += velocityDotv - velocityDotvRelDot;
+                    windDriftVelocity += velocityChange - shadowVelocityChange;
                     windDrift += (lastWindDriftVelocity + windDriftVelocity) * 0.5f * deltaTime;
-                    velocityDotvRel = velocityRel - coriolisDriftVelocity;
-                    velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + f_SpinDrift) * deltaTime;
+                    shadowVelocityRel = velocityRel - coriolisDriftVelocity;
+                    shadowVelocityChange = (-CdArm * shadowVelocityRel.magnitude * shadowVelocityRel + g + f_SpinDrift) * deltaTime;
                     lastCoriolisDriftVelocity = coriolisDriftVelocity;
-                    coriolisDriftVelocity += velocityDotv - velocityDotvRelDot;
+                    coriolisDriftVelocity += velocityChange - shadowVelocityChange;
                     coriolisDrift += (lastCoriolisDriftVelocity + coriolisDriftVelocity) * 0.5f * deltaTime;
                     if (useSpinDrift)
                     {
-                        velocityDotvRel = velocityRel - spinDriftVelocity;
-                        velocityDotvRelDot = (-CdArm * velocityDotvRel.magnitude * velocityDotvRel + g + 2 * Vector3.Cross(w_Earth, lastVelocity)) * deltaTime;
+                        shadowVelocityRel = velocityRel - spinDriftVelocity;
+                        shadowVelocityChange = (-CdArm * shadowVelocityRel.magnitude * shadowVelocityRel + g + 2 * Vector3.Cross(w_Earth, lastVelocity)) * deltaTime;
                         lastSpinDriftVelocity = spinDriftVelocity;
-                        spinDriftVelocity += velocityDotv - velocityDotvRelDot;
+                        spinDriftVelocity += velocityChange - shadowVelocityChange;
                         spinDrift += (lastSpinDriftVelocity + spinDriftVelocity) * 0.5f * deltaTime;
                     }
                 }
@@ -375,7 +375,7 @@ namespace TrueBullet
                                 guiScript.distance = bulletFlight.magnitude;
                                 guiScript.totalBulletDrop = Vector3.Dot(offsetFromAim, aimUp_Hat);
                                 guiScript.totalBulletDriftRight = Vector3.Dot(offsetFromAim, aimRight_Hat);
-                                guiScript.Velocity = (lastVelocity + velocityDotv * solutionParameter).magnitude;
+                                guiScript.Velocity = (lastVelocity + velocityChange * solutionParameter).magnitude;
                                 guiScript.timeOfFlight = time - deltaTime * (1 - solutionParameter);
                                 windDrift -= (lastWindDriftVelocity + windDriftVelocity) * 0.5f * deltaTime * (1 - solutionParameter);
                                 guiScript.windRight = Vector3.Dot(windDrift, aimRight_Hat);
